@@ -1,0 +1,6 @@
+public enum BillingStateID
+{
+	Uninitialized,
+	Ready,
+	Error,
+}

@@ -1,0 +1,9 @@
+public class TimerData
+{
+	public double RemainingTime;	// seconds
+
+	public TimerData(double remainingTime)
+	{
+		RemainingTime = remainingTime;
+	}
+}
