@@ -6,12 +6,17 @@ public class LootOrb : MonoBehaviour
 {
     public const string k_prefabName = "LootOrb";
 
+    /// <summary> The orbs in camp. </summary>
+    public static List<LootOrb> s_orbsInCamp = new List<LootOrb>();
+
     public List<GameObject> m_treasure = new List<GameObject>();
 
     public static DrawnObject Create( GameObject treasurePrefab )
     {
         DrawnObject orb = DrawnObject.LoadFromSave_Entity( DrawnObject.Create_SaveData( MatchObjectDefinition.Definitions[k_prefabName] ), false );
-        orb.gameObject.AddComponent<LootOrb>().AddTreasure( treasurePrefab );
+        LootOrb lootOrb = orb.gameObject.AddComponent<LootOrb>();
+        lootOrb.AddTreasure( treasurePrefab );
+        s_orbsInCamp.Add( lootOrb );
         return orb;
     }
 

@@ -17,8 +17,7 @@ namespace UnityEngine
         public static void Destroy( Object obj )
         {
             obj.m_destroyed = true;
-            GameObject go = obj as GameObject;
-            if( go != null )
+            if( obj is GameObject go )
             {
                 foreach( Component component in go.m_components )
                 {
