@@ -224,9 +224,13 @@ public class CurrenciesTests
     {
         TestGame.Start();
         Component_NGUI_PremiumCurrencyMenu.s_isOpen = false;
-        Currencies.ShowNotEnoughPremiumCurrency( true );
+        Currencies.ShowNotEnoughPremiumCurrency();
         TestGame.OnlyModal().Press();
         Assert.True( Component_NGUI_PremiumCurrencyMenu.s_isOpen );
+        Assert.True( Singleton<InLevel_UIEventHandler>.Instance.UberShop.gameObject.activeSelf );
+
+        Currencies.ShowNotEnoughPremiumCurrency( true );
+        TestGame.OnlyModal().Press();
         Assert.False( Singleton<InLevel_UIEventHandler>.Instance.UberShop.gameObject.activeSelf );
     }
 
