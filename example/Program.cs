@@ -8,9 +8,9 @@ GameObject game = new GameObject( "Game" );
 game.AddComponent<Game>();
 
 StandInStore store = new StandInStore(
-    new Product( new ProductDefinition( "small", "com.game.small" ), new ProductMetadata( "$4.99", 4.99m ) ),
-    new Product( new ProductDefinition( "medium", "com.game.medium" ), new ProductMetadata( "$9.99", 9.99m ) ),
-    new Product( new ProductDefinition( "starter_pack", "com.game.starter_pack" ), new ProductMetadata( "$1.99", 1.99m ) ) );
+    new Product( new ProductDefinition( "small", "com.game.small" ), new ProductMetadata( 4.99m ) ),
+    new Product( new ProductDefinition( "medium", "com.game.medium" ), new ProductMetadata( 9.99m ) ),
+    new Product( new ProductDefinition( "starter_pack", "com.game.starter_pack" ), new ProductMetadata( 1.99m ) ) );
 Billing.Instance.OnInitialized( store, store );
 
 game.SendMessage( "Update" );

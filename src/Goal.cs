@@ -1,12 +1,6 @@
 public class Goal
 {
-	public string ID;
 	public bool IsComplete;
-
-	public Goal(string id)
-	{
-		ID = id;
-	}
 
 	public void ForceComplete()
 	{

@@ -107,7 +107,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     //================================================

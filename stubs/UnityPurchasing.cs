@@ -51,13 +51,8 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public decimal localizedPrice;
-		public string localizedPriceString;
 
-		public ProductMetadata(string priceString, decimal price)
-		{
-			localizedPriceString = priceString;
-			localizedPrice = price;
-		}
+		public ProductMetadata(decimal price) { localizedPrice = price; }
 	}
 
 	public class Product

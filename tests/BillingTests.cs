@@ -21,7 +21,7 @@ public class BillingTests
 
     static Product StoreProduct( string id, string receipt = null )
     {
-        return new Product( new ProductDefinition( id, "com.game." + id ), new ProductMetadata( "$3.49", 3.49m ) ) { receipt = receipt };
+        return new Product( new ProductDefinition( id, "com.game." + id ), new ProductMetadata( 3.49m ) ) { receipt = receipt };
     }
 
     static string[] ObjectsInCells()
@@ -155,7 +155,7 @@ public class BillingTests
         GoalManager.s_activeGoals.Clear();
         foreach( string id in new[] { "premium_land", "premium_land_2", "premium_land_3" } )
         {
-            GoalManager.s_activeGoals[id] = new Goal( id );
+            GoalManager.s_activeGoals[id] = new Goal();
         }
 
         PayFor( "premium_land" );
