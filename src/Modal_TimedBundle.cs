@@ -6,6 +6,11 @@ public class Modal_TimedBundle : MonoBehaviour
     /// <summary> The bundle that the modal shows. </summary>
     public PremiumCurrencyPackDefinition Bundle;
 
+    void Awake()
+    {
+        Bundle = PremiumCurrencyPackDefinition.DefinitionMap["baby_dragon_pack_2"];
+    }
+
     //================================================
     /// <summary> Gives the bundle's items: into camp at home, else kept for the return home. </summary>
     public void AwardBundleContents()

@@ -193,10 +193,13 @@ public class BillingTests
     [Fact]
     public void BabyDragonPackAwardsTheBundleShown()
     {
-        TestGame.Start();
-        Singleton<InLevel_UIEventHandler>.Instance.ModalTimedBundle.Bundle = Pack( "baby_dragon_pack_2" );
+        Game game = TestGame.Start();
         PayFor( "baby_dragon_pack_2" );
         Assert.Equal( new[] { "Dragon_Baby_1", "Dragon_Baby_1" }, ObjectsInCells() );
+
+        game.LoadScene( SceneID.Scene_WorldMap );
+        PayFor( "baby_dragon_pack_2" );
+        Assert.Equal( 2, SaveLoad.s_bringHomeRewards.Count( reward => reward.m_prefabName == "Dragon_Baby_1" ) );
     }
 
     [Fact]
