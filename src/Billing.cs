@@ -27,7 +27,7 @@ public class Billing : IStoreListener
 	
 	#region IAP Initialization
 
-	public static bool Initialized { get { return true; } }
+	public static bool Initialized { get { return m_StoreController != null && m_StoreExtensionProvider != null; } }
 	
 	public static void Initialize()
 	{

@@ -468,7 +468,7 @@ public static class Currencies
         if( sendAnalytics )
         {
             // Only the part of the credit that fit under the cap is reported.
-            BrataRen.MergeDragons.GGAnalyticsHelper.SendEconEarnEvent( i_currency, i_creditType, levelID, ( i_source != null ) ? i_source.Definition : null, itemIid, i_delta - overflow, null, null );
+            BrataRen.MergeDragons.GGAnalyticsHelper.SendEconEarnEvent( i_currency, i_creditType, levelID, ( i_source != null ) ? i_source.Definition : null, itemIid, i_delta - overflow, i_premiumPackDef, i_product );
         }
 
         //**************

@@ -8,7 +8,7 @@ namespace BrataRen.MergeDragons
     {
         public static void SendEconEarnEvent( CurrencyID currency, EnumEconEarnType earnType, string levelID, MatchObjectDefinition source, long itemIid, int amount, PremiumCurrencyPackDefinition packDef, Product product )
         {
-            Send( "econ_earn", currency, earnType, levelID, source == null ? null : source.Name, itemIid, amount );
+            Send( "econ_earn", currency, earnType, levelID, source == null ? null : source.Name, itemIid, amount, packDef == null ? null : packDef.UnityID, product == null ? null : product.transactionID );
         }
 
         public static void SendEconSpendEvent( CurrencyID currency, EnumEconSpendType spendType, string levelID, MatchObjectDefinition source, long itemIid, int amount )

@@ -82,8 +82,16 @@ public class BillingTests
     {
         TestGame.Start();
         TestGame.SetSetting( "iapvpolicy", 0 );
-        Assert.Equal( PurchaseProcessingResult.Complete, Billing.Instance.ProcessPurchase( new PurchaseEventArgs( StoreProduct( "small" ) ) ) );
+        string earnEvent = null;
+        Application.LogCallback onLog = ( text, stackTrace, type ) => { if( text.StartsWith( "Analytics econ_earn" ) ) { earnEvent = text; } };
+        Application.logMessageReceived += onLog;
+        Product product = StoreProduct( "small" );
+        product.transactionID = "transaction_1";
+        Assert.Equal( PurchaseProcessingResult.Complete, Billing.Instance.ProcessPurchase( new PurchaseEventArgs( product ) ) );
+        Application.logMessageReceived -= onLog;
         Assert.Equal( 310, Currencies.Premium );
+        // The earn event names the pack and the store's transaction.
+        Assert.EndsWith( "110, small, transaction_1", earnEvent );
     }
 
     [Fact]
@@ -331,9 +339,17 @@ public class BillingTests
     public void RestoreRunsOnlyOnApplePlatforms()
     {
         TestGame.Start();
+        bool? restored = null;
+        // A store that failed to start can't restore: the game says so and goes on.
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Billing.Instance.OnInitialized( null, null );
+        Billing.Instance.RestorePurchases( result => restored = result );
+        Assert.Null( restored );
+        Assert.Equal( 2, TestGame.Errors.Count );
+
+        Application.platform = RuntimePlatform.LinuxPlayer;
         StandInStore store = new StandInStore( StoreProduct( "small" ) );
         Billing.Instance.OnInitialized( store, store );
-        bool? restored = null;
         Billing.Instance.RestorePurchases( result => restored = result );
         Assert.Null( restored );
 
