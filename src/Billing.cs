@@ -393,7 +393,7 @@ public class Billing : IStoreListener
 		}
 		else
 		{
-            Currencies.Credit(CurrencyID.Premium, premiumPackDef.NumberOfGems, EnumEconEarnType.IAP, (DrawnObject)null, premiumPackDef, args.purchasedProduct);
+            Currencies.Credit(CurrencyID.Premium, premiumPackDef.NumberOfGems, EnumEconEarnType.IAP, null, premiumPackDef, args.purchasedProduct);
             GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
             GGAnalyticsHelper.SendStoreFunnelIAPEvent("iap", "success", premiumPackDef, Game.GameState == GameStateID.WorldMap ? "map" : "in_game");
 			
@@ -638,9 +638,6 @@ public class Billing : IStoreListener
 		if(args.purchasedProduct.transactionID != null)
 			transactionID = args.purchasedProduct.transactionID;
 	}
-    static Billing()
-    {
-    }
 	void postProcessPurchase(string id)
 	{
 		Debug.LogFormat(">>>>>> postProcessPurchase args: definitionId: {0}", id);
@@ -826,7 +823,7 @@ public class Billing : IStoreListener
 		}
 		else
 		{
-            Currencies.Credit(CurrencyID.Premium, premiumPackDef.NumberOfGems, EnumEconEarnType.IAP, (DrawnObject)null, premiumPackDef, (Product)null);
+            Currencies.Credit(CurrencyID.Premium, premiumPackDef.NumberOfGems, EnumEconEarnType.IAP, null, premiumPackDef, null);
             GGSaveLoad.SavePlayerData(SaveData_PlayerData.GetSaveDataObject());
             GGAnalyticsHelper.SendStoreFunnelIAPEvent("iap", "success", premiumPackDef, Game.GameState == GameStateID.WorldMap ? "map" : "in_game");
 			
