@@ -847,10 +847,10 @@ public static class Currencies
         {
             // At home, the first pickup becomes the loot orb and the rest ride inside it as
             // treasure, spawned at the screen centre.
-            MatchObjectDefinition firstOder = finalList[0];
+            MatchObjectDefinition firstFound = finalList[0];
             finalList.RemoveAt( 0 );
 
-            DrawnObject go = LootOrb.Create( firstOder.Prefab );
+            DrawnObject go = LootOrb.Create( firstFound.Prefab );
             LootOrb lootOrb = go.GetComponent<LootOrb>();
             foreach( MatchObjectDefinition otherAddition in finalList )
             {
